@@ -1,0 +1,100 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.Compilation;
+using PX.Data;
+using PX.Data.BQL;
+using PX.Data.BQL.Fluent;
+using PX.Data.SQLTree;
+using PX.Objects.AM;
+using PX.SM;
+using PX.Web.UI;
+
+namespace TelriDor
+{
+    public class GARROTORFileManager : PXGraph<GARROTORFileManager>
+    {
+        public PXSelect<GARROTORImageURL> ImageUrl;
+
+        public virtual IEnumerable imageUrl()
+        {
+            string name = "fileID";
+            var objectNotFound = HttpContext.Current.Request.QueryString;
+            string id = objectNotFound[name];
+
+
+            PXCache cache;
+            object graphRow;
+            GetGraphRow(id, out cache, out graphRow);
+
+            var fileNotes = PXNoteAttribute.GetFileNotes(cache, graphRow);
+            foreach (var file in fileNotes)
+            {
+                fm = GetUploadFileMaintenanceInstance();
+                FileInfo fileInfo = fm.GetFileWithNoData(file);
+                GARROTORImageURL imgUrl = new GARROTORImageURL
+                {
+                    ThumbnailURL = ControlHelper.GetAttachedFileUrl(null, file.ToString()),
+                };
+
+                foreach (PXResult<NoteDoc, Note> currentResult in PXSelectJoin<
+                        NoteDoc, InnerJoin<Note, On<NoteDoc.noteID, Equal<Note.noteID>>>,
+                        Where<NoteDoc.fileID, Equal<Required<NoteDoc.fileID>>>,
+                        OrderBy<Asc<NoteDoc.entityType>>>.Select(this, file))
+                {
+                    var linkedTo = (NoteDoc)currentResult;
+                    var note = (Note)currentResult;
+
+                    Type type = PXBuildManager.GetType(note.EntityType, false);
+                    if (type != null)
+                    {
+                        linkedTo.EntityType = note.EntityType;
+                        linkedTo.EntityName = EntityHelper.GetFriendlyEntityName(type);
+                        if (linkedTo.EntityName == "AP Invoice")
+                        {
+                            imgUrl.InAPBill = true;
+                        }
+
+                    }
+                    linkedTo = null;
+                    note = null;
+                    type = null;
+                }
+
+
+                imgUrl.FileName = fileInfo.Name;
+                yield return imgUrl;
+                fileInfo = null;
+                imgUrl = null;
+            }
+        }
+        private UploadFileMaintenance fm = null;
+
+        private UploadFileMaintenance GetUploadFileMaintenanceInstance()
+        {
+            return fm ?? CreateInstance<UploadFileMaintenance>();
+        }
+
+        public virtual void GetGraphRow(string noteId, out PXCache cache, out object row)
+        {
+
+            Guid guidNoteId = new Guid(noteId);
+            row = null;
+            cache = null;
+            Note graphRowNote = (Note)PXSelectBase<Note, PXSelect<Note, Where<Note.noteID,
+                Equal<Required<Note.noteID>>>>.Config>.Select(this, guidNoteId);
+            if (graphRowNote != null)
+            {
+                row = new EntityHelper(this).GetEntityRow(guidNoteId);
+                if (row == null)
+                    return;
+                cache = this.Caches[row.GetType()];
+            }
+            else
+                return;
+        }
+
+    }
+}
