@@ -14,7 +14,6 @@ using PX.CS;
 using PX.Common;
 using PX.Web.UI;
 using PX.Objects.CS;
-using Utility;
 using PX.SM;
 
 namespace TelriDor
