@@ -28,6 +28,8 @@ namespace TelriDor
             PXCache cache;
             object graphRow;
             GetGraphRow(id, out cache, out graphRow);
+            if (graphRow == null)
+                yield break;
 
             var fileNotes = PXNoteAttribute.GetFileNotes(cache, graphRow);
             foreach (var file in fileNotes)
@@ -37,6 +39,7 @@ namespace TelriDor
                 GARROTORImageURL imgUrl = new GARROTORImageURL
                 {
                     ThumbnailURL = ControlHelper.GetAttachedFileUrl(null, file.ToString()),
+                    GID = file,
                 };
 
                 foreach (PXResult<NoteDoc, Note> currentResult in PXSelectJoin<
@@ -80,7 +83,8 @@ namespace TelriDor
         public virtual void GetGraphRow(string noteId, out PXCache cache, out object row)
         {
 
-            Guid guidNoteId = new Guid(noteId);
+            // An ID that is missing or no GUID stays empty and finds no note.
+            Guid.TryParse(noteId, out Guid guidNoteId);
             row = null;
             cache = null;
             Note graphRowNote = (Note)PXSelectBase<Note, PXSelect<Note, Where<Note.noteID,

@@ -55,7 +55,7 @@ namespace TelriDor
 				CRSMEmail currentEmail = (CRSMEmail)Emails.Cache.CreateCopy(Emails.Cache.Current);
 				Guid[] currentEmailFiles = PXNoteAttribute.GetFileNotes(Emails.Cache, Emails.Current);
 
-				var currentImageURLData = ImageUrl.Cache.Inserted.RowCast<GARROTORImageURL>();
+				var currentImageURLData = ImageUrl.Cache.Inserted.RowCast<GARROTORImageURL>().ToList();
 				var imageURLDataEnumerable = ImageUrl.Cache.Inserted;
 
 				// The filter row, email, file IDs and preview rows are copied and passed in as
@@ -300,19 +300,17 @@ namespace TelriDor
 				// come first.
 				fileAttached.FileType = 1;
 
-				// The extension check uses the last three characters of the name and is
-				// case-sensitive, so "a.PDF" is not treated as a PDF. A name shorter than three
-				// characters makes Substring throw.
-				string fakeext = fileInfo.Name.Substring(fileInfo.Name.Length - 3);
+				// The extension check uses the last three characters of the name, in any case.
+				string fakeext = fileInfo.Name.Substring(Math.Max(0, fileInfo.Name.Length - 3)).ToLowerInvariant();
 				bool TempSelect = true;
 				if (APSetup.Current == null)
 					APSetup.Current = APSetup.Select();
 				if (APSetup.Current != null)
 					{
 					CWIBAPSetupExt apExt = PXCache<APSetup>.GetExtension<CWIBAPSetupExt>(APSetup.Current);
-					// Whether PDFs start ticked comes from the AP setup extension; files that are
-					// not PDFs are never preselected.
-					TempSelect = (bool)apExt.UsrGARROTORAutoCheckPdfFiles;
+					// Whether PDFs start ticked comes from the AP setup extension (ticked while it is
+					// empty); files that are not PDFs are never preselected.
+					TempSelect = apExt.UsrGARROTORAutoCheckPdfFiles ?? TempSelect;
 					}
 				if (fakeext == "pdf")
 					{
@@ -374,7 +372,7 @@ namespace TelriDor
 				}
 			}
 
-		private bool istheProjectModuleEnabled = false;
+		private bool istheProjectModuleEnabled = PXAccess.FeatureInstalled<FeaturesSet.projectModule>();
 		/// <summary>
 		/// Event triggered when a APBillFilter data row is selected. Used to set the visibility of some controls
 		/// </summary>
@@ -516,6 +514,8 @@ namespace TelriDor
 				else
 					{
 					garroTorProcessed.Processed = processed;
+					if (processed == true)
+						garroTorProcessed.APRefNbr = aprefnbr;
 					cache.PersistUpdated(garroTorProcessed);
 					}
 

@@ -48,6 +48,8 @@ namespace TelriDor.Tests
 			GARROTORProcessed processed = Processed(split);
 			Assert.Equal(TX.GARROTORMessages.SPLIT + " False", $"{processed.APRefNbr} {processed.Processed}");
 			Assert.Contains(split.ID, InboxList(user));
+			APInvoiceEntry entry = (APInvoiceEntry)Assert.Throws<PXRedirectRequiredException>(() => Dialog(user, split, 10, true).Relate.Press()).Graph;
+			Assert.Equal(entry.Document.Current.RefNbr + " True", $"{Processed(split).APRefNbr} {Processed(split).Processed}");
 
 			Dialog(user, refused, 10, true, WebDialogResult.Cancel).Relate.Press();
 			Assert.Equal("'Vendor' cannot be empty.", Assert.Throws<PXException>(() => Dialog(user, refused, null, true).Relate.Press()).Message);

@@ -57,7 +57,7 @@ namespace TelriDor.Tests
 		}
 
 		// The AP setup row that the inbox reads: the first one stored.
-		internal static void Setup(bool autoCheckPdfFiles, bool markEmailAsProcessed)
+		internal static void Setup(bool? autoCheckPdfFiles, bool markEmailAsProcessed)
 		{
 			APSetup row = PXGraph.CreateInstance<GARROTORInboxInq>().APSetup.Select();
 			if (row == null)

@@ -75,15 +75,17 @@ namespace TelriDor.Tests
 			Bill(text);
 
 			GARROTORInboxInq inbox = Inbox(user, email);
-			Assert.Equal("a.pdf:0:False:,b.txt:1::True,c.PDF:1::", Preview(inbox.ImageUrl));
+			Assert.Equal("a.pdf:0:False:,c.PDF:0:False:,b.txt:1::True", Preview(inbox.ImageUrl));
 			GARROTORImageURL first = inbox.ImageUrl.Select();
 			Assert.Equal(email.EmailNoteID, first.EmailGUID);
 			Assert.Equal(PXNoteAttribute.GetFileNotes(null, email).Last(), first.GID);
 
 			first.Selected = true;
-			Assert.Equal("a.pdf:0:True:,b.txt:1::True,c.PDF:1::", Preview(inbox.ImageUrl));
+			Assert.Equal("a.pdf:0:True:,c.PDF:0:False:,b.txt:1::True", Preview(inbox.ImageUrl));
 			inbox.Emails.Current = Email(user, files: SaveFile("d.pdf"));
 			Assert.Equal("d.pdf:0:False:", Preview(inbox.ImageUrl));
+			Setup(autoCheckPdfFiles: null, markEmailAsProcessed: true);
+			Assert.Equal("f.pdf:0:True:", Preview(Inbox(user, Email(user, files: SaveFile("f.pdf"))).ImageUrl));
 		}
 
 		[Fact]
@@ -93,10 +95,16 @@ namespace TelriDor.Tests
 			CRSMEmail email = Email(Guid.NewGuid(), files: new[] { SaveFile("note.txt"), billed });
 			Bill(billed);
 
-			HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", "fileID=" + email.NoteID), new HttpResponse(TextWriter.Null));
-			GARROTORImageURL[] files = PXGraph.CreateInstance<GARROTORFileManager>().ImageUrl.Select().Select(r => (GARROTORImageURL)r).ToArray();
+			GARROTORImageURL[] List(string query)
+			{
+				HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", query), new HttpResponse(TextWriter.Null));
+				return PXGraph.CreateInstance<GARROTORFileManager>().ImageUrl.Select().Select(r => (GARROTORImageURL)r).ToArray();
+			}
+			GARROTORImageURL[] files = List("fileID=" + email.NoteID);
 			Assert.Equal(new[] { "note.txt:", "bill.pdf:True" }, files.Select(f => $"{f.FileName}:{f.InAPBill}"));
 			Assert.Contains(billed.ToString(), files[1].ThumbnailURL);
+			Assert.Equal(PXNoteAttribute.GetFileNotes(null, email).Cast<Guid?>(), files.Select(f => f.GID));
+			Assert.Empty(List(""));
 		}
 
 		[Fact]
