@@ -20,9 +20,7 @@ namespace TelriDor
 
         public virtual IEnumerable imageUrl()
         {
-            string name = "fileID";
-            var objectNotFound = HttpContext.Current.Request.QueryString;
-            string id = objectNotFound[name];
+            string id = HttpContext.Current.Request.QueryString["fileID"];
 
 
             PXCache cache;
@@ -61,16 +59,11 @@ namespace TelriDor
                         }
 
                     }
-                    linkedTo = null;
-                    note = null;
-                    type = null;
                 }
 
 
                 imgUrl.FileName = fileInfo.Name;
                 yield return imgUrl;
-                fileInfo = null;
-                imgUrl = null;
             }
         }
         private UploadFileMaintenance fm = null;
@@ -87,8 +80,8 @@ namespace TelriDor
             Guid.TryParse(noteId, out Guid guidNoteId);
             row = null;
             cache = null;
-            Note graphRowNote = (Note)PXSelectBase<Note, PXSelect<Note, Where<Note.noteID,
-                Equal<Required<Note.noteID>>>>.Config>.Select(this, guidNoteId);
+            Note graphRowNote = PXSelect<Note, Where<Note.noteID,
+                Equal<Required<Note.noteID>>>>.Select(this, guidNoteId);
             if (graphRowNote != null)
             {
                 row = new EntityHelper(this).GetEntityRow(guidNoteId);
