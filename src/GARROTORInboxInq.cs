@@ -66,7 +66,7 @@ namespace TelriDor
 					APInvoiceEntry graphEntry = PXGraph.CreateInstance<APInvoiceEntry>();
 					APInvoice doc = new APInvoice();
 					CWIBAPBillFilter row = (CWIBAPBillFilter)argument[0];
-					CRSMEmail cRSMEmail = (CRSMEmail)argument[1];
+					CRSMEmail email = (CRSMEmail)argument[1];
 					Guid[] emailFiles = (Guid[])argument[2];
 					var imageURLData = (IEnumerable<GARROTORImageURL>)argument[3];
 
@@ -137,7 +137,7 @@ namespace TelriDor
 
 					// Only runs after a successful save, so the RefNbr of the new bill can be
 					// stored against the email.
-					MarkEmail(cRSMEmail.EmailNoteID, graphEntry.Document.Current.RefNbr, row.MarkEmailAsProcessed);
+					MarkEmail(email.EmailNoteID, graphEntry.Document.Current.RefNbr, row.MarkEmailAsProcessed);
 
 					PXRedirectHelper.TryRedirect(graphEntry, PXRedirectHelper.WindowMode.NewWindow);
 				}, new Object[] { filterCopy, currentEmail, currentEmailFiles, currentImageURLData });
@@ -301,8 +301,8 @@ namespace TelriDor
 				fileAttached.FileType = 1;
 
 				// The extension check uses the last three characters of the name, in any case.
-				string fakeext = fileInfo.Name.Substring(Math.Max(0, fileInfo.Name.Length - 3)).ToLowerInvariant();
-				bool TempSelect = true;
+				string extension = fileInfo.Name.Substring(Math.Max(0, fileInfo.Name.Length - 3)).ToLowerInvariant();
+				bool autoCheckPdf = true;
 				if (APSetup.Current == null)
 					APSetup.Current = APSetup.Select();
 				if (APSetup.Current != null)
@@ -310,11 +310,11 @@ namespace TelriDor
 					CWIBAPSetupExt apExt = PXCache<APSetup>.GetExtension<CWIBAPSetupExt>(APSetup.Current);
 					// Whether PDFs start ticked comes from the AP setup extension (ticked while it is
 					// empty); files that are not PDFs are never preselected.
-					TempSelect = apExt.UsrGARROTORAutoCheckPdfFiles ?? TempSelect;
+					autoCheckPdf = apExt.UsrGARROTORAutoCheckPdfFiles ?? autoCheckPdf;
 					}
-				if (fakeext == "pdf")
+				if (extension == "pdf")
 					{
-					fileAttached.Selected = TempSelect;
+					fileAttached.Selected = autoCheckPdf;
 					fileAttached.FileType = 0;
 					}
 				fileAttached.ThumbnailURL = thumbnailURL;
@@ -327,11 +327,11 @@ namespace TelriDor
 					OrderBy<Asc<NoteDoc.entityType>>>.Select(this, f))
 					{
 					NoteDoc notedoc = (NoteDoc)notedocresult;
-					Note notedocscreen = (Note)notedocresult;
-					Type type = PXBuildManager.GetType(notedocscreen.EntityType, false);
+					Note note = (Note)notedocresult;
+					Type type = PXBuildManager.GetType(note.EntityType, false);
 					if (type != null)
 						{
-						notedoc.EntityType = notedocscreen.EntityType;
+						notedoc.EntityType = note.EntityType;
 						notedoc.EntityName = EntityHelper.GetFriendlyEntityName(type);
 						// Compares against the friendly entity name, so a file linked to any AP
 						// Invoice, whichever email it came from, is flagged as already on a bill.
@@ -372,7 +372,7 @@ namespace TelriDor
 				}
 			}
 
-		private bool istheProjectModuleEnabled = PXAccess.FeatureInstalled<FeaturesSet.projectModule>();
+		private bool isProjectModuleEnabled = PXAccess.FeatureInstalled<FeaturesSet.projectModule>();
 		/// <summary>
 		/// Event triggered when a APBillFilter data row is selected. Used to set the visibility of some controls
 		/// </summary>
@@ -382,7 +382,7 @@ namespace TelriDor
 
 			// Stored here so that RowSelected, which runs more often, can read it without querying
 			// the feature again.
-			istheProjectModuleEnabled = PXAccess.FeatureInstalled<FeaturesSet.projectModule>();
+			isProjectModuleEnabled = PXAccess.FeatureInstalled<FeaturesSet.projectModule>();
 			}
 
 		/// <summary>
@@ -394,7 +394,7 @@ namespace TelriDor
 
 			CWIBAPBillFilter row = (CWIBAPBillFilter)e.Row;
 
-			PXUIFieldAttribute.SetVisible<CWIBAPBillFilter.nonBillable>(cache, row, istheProjectModuleEnabled);
+			PXUIFieldAttribute.SetVisible<CWIBAPBillFilter.nonBillable>(cache, row, isProjectModuleEnabled);
 			}
 
 		protected virtual void CWIBAPBillFilter_RowInserted(PXCache sender, PXRowInsertedEventArgs e)
