@@ -56,7 +56,6 @@ namespace TelriDor
 				Guid[] currentEmailFiles = PXNoteAttribute.GetFileNotes(Emails.Cache, Emails.Current);
 
 				var currentImageURLData = ImageUrl.Cache.Inserted.RowCast<GARROTORImageURL>().ToList();
-				var imageURLDataEnumerable = ImageUrl.Cache.Inserted;
 
 				// The filter row, email, file IDs and preview rows are copied and passed in as
 				// arguments because the delegate runs in a separate long operation and must not
@@ -120,7 +119,7 @@ namespace TelriDor
 					// before it started, keeping only files that belong to the email and are
 					// ticked in the preview grid; with nothing ticked the bill is saved with no
 					// attachments.
-					if (emailFilesToAttach.ToArray().GetUpperBound(0) >= 0) //if the array is not empty
+					if (emailFilesToAttach.Count > 0)
 						PXNoteAttribute.SetFileNotes(graphEntry.Document.Cache, graphEntry.Document.Current, emailFilesToAttach.ToArray());
 
 					try
@@ -130,9 +129,9 @@ namespace TelriDor
 						// that was not created.
 						graphEntry.Actions.PressSave();
 						}
-					catch (Exception ex)
+					catch (Exception)
 						{
-						throw ex; //If validation does not pass we throw the exception without going to Edit Bill
+						throw; //If validation does not pass we throw the exception without going to Edit Bill
 						}
 
 					// Only runs after a successful save, so the RefNbr of the new bill can be
@@ -562,11 +561,9 @@ namespace TelriDor
 			crEmailActivityMaint.Message.Current = crEmailActivityMaint.Message.Search<CRSMEmail.noteID>(email.NoteID);
 			if (crEmailActivityMaint.Message.Current != null)
 				{
-				List<Guid> files = new List<Guid>();
-				files.Add((Guid)emailBodyFileInfo.UID);
 				// Only the new file ID is passed; whether the file notes already on the email are
 				// kept depends on how SetFileNotes behaves.
-				PXNoteAttribute.SetFileNotes(crEmailActivityMaint.Message.Cache, crEmailActivityMaint.Message.Current, files.ToArray());
+				PXNoteAttribute.SetFileNotes(crEmailActivityMaint.Message.Cache, crEmailActivityMaint.Message.Current, (Guid)emailBodyFileInfo.UID);
 				crEmailActivityMaint.Message.Update(crEmailActivityMaint.Message.Current);
 				crEmailActivityMaint.Actions.PressSave();
 
