@@ -53,7 +53,7 @@ namespace TelriDor
                     {
                         linkedTo.EntityType = note.EntityType;
                         linkedTo.EntityName = EntityHelper.GetFriendlyEntityName(type);
-                        if (linkedTo.EntityName == "AP Invoice")
+                        if (linkedTo.EntityName == TX.GARROTORMessages.AP_ENTITY_NAME)
                         {
                             imgUrl.InAPBill = true;
                         }

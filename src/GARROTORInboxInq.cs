@@ -160,7 +160,7 @@ namespace TelriDor
 
 			// Passes "NA" as the reference, but because processed is true this value is stored as
 			// the AP reference; a null reference would make MarkEmail do nothing.
-			MarkEmail(this.Emails.Current.EmailNoteID, "NA", true);
+			MarkEmail(this.Emails.Current.EmailNoteID, TX.GARROTORMessages.NA, true);
 
 			// Clears the graph so the processed email drops out of the Emails view, which excludes
 			// processed rows.
@@ -190,7 +190,7 @@ namespace TelriDor
 			// copy of the same body being added.
 			if (isEmailBodyAlreadyAttached(email) == true)
 				{
-				throw new PXException("Message body is already attached to this email.");
+				throw new PXException(TX.GARROTORMessages.BODY_MSG_ALREADY_ATTACHED);
 				}
 
 			//Convert email into a PDF byte array   
@@ -334,7 +334,7 @@ namespace TelriDor
 						notedoc.EntityName = EntityHelper.GetFriendlyEntityName(type);
 						// Compares against the friendly entity name, so a file linked to any AP
 						// Invoice, whichever email it came from, is flagged as already on a bill.
-						if (notedoc.EntityName == "AP Invoice")
+						if (notedoc.EntityName == TX.GARROTORMessages.AP_ENTITY_NAME)
 							{
 							fileAttached.InAPBill = true; //Image shown in enabled state
 							}
@@ -503,7 +503,7 @@ namespace TelriDor
 					{
 					garroTorProcessed = new GARROTORProcessed
 						{
-						APRefNbr = processed == true ? aprefnbr : "<SPLIT>", //"<SPLIT>" indicates that this email was not processed into an AP bill
+						APRefNbr = processed == true ? aprefnbr : TX.GARROTORMessages.SPLIT, //"<SPLIT>" indicates that this email was not processed into an AP bill
 						EmailGUID = emailid,
 						Processed = processed
 						};
